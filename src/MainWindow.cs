@@ -20,6 +20,19 @@ internal sealed partial class MainWindow : Window
     private readonly TextBlock questionText = new() { FontSize = 36 };
     private readonly StackPanel answerPanel = new() { Orientation = Orientation.Horizontal };
     private readonly TextBlock feedbackText = new() { FontSize = 18 };
+    private readonly ListBox prizeList = new() { Height = 110 };
+    private readonly PasswordBox pinBox = new() { Width = 100 };
+    private readonly ComboBox modeBox = new() { ItemsSource = AnswerModeOptions };
+    private readonly TextBox nameBox = new() { Width = 160 };
+    private readonly TextBox avatarBox = new() { Width = 50, Text = "🙂" };
+    private readonly CheckBox prizesCheck = new() { Content = "Žaidžia dėl prizų", VerticalAlignment = VerticalAlignment.Center };
+    private readonly ComboBox pointsLevelBox = new() { ItemsSource = LevelOptions };
+    private readonly TextBox titleBox = new() { Width = 160 };
+    private readonly TextBox iconBox = new() { Width = 50, Text = "🎁" };
+    private readonly TextBox costBox = new() { Width = 70 };
+    private readonly ListBox requestList = new() { Height = 110 };
+    private readonly PasswordBox newPinBox = new() { Width = 100 };
+    private readonly StackPanel parentPanel = new() { Visibility = Visibility.Collapsed };
     private ChildProfile? child;
     private MathQuestion question = new(1, 1, 1);
     // Set while the lists are filled from code, so their selection events change nothing.
@@ -31,7 +44,20 @@ internal sealed partial class MainWindow : Window
         Width = 760;
         Height = 820;
         childBox.SelectionChanged += (_, _) => OnChildChosen();
-        levelBox.SelectionChanged += (_, _) => OnLevelChosen();
+        levelBox.SelectionChanged += (_, _) => ChangeChild(chosen => chosen.SelectedLevel = ((LearningLevelOption)levelBox.SelectedItem).Value, ask: true);
+        modeBox.SelectionChanged += (_, _) => OnModeChosen();
+        prizesCheck.Click += (_, _) => ChangeChild(chosen => chosen.PlayForPrizes = prizesCheck.IsChecked == true);
+        pointsLevelBox.SelectionChanged += (_, _) => ChangeChild(chosen => chosen.PointsFromLevel = ((LearningLevelOption)pointsLevelBox.SelectedItem).Value);
+        parentPanel.Children.Add(Row(Label("Atsakymo būdas:"), modeBox));
+        parentPanel.Children.Add(Row(Label("Vardas:"), nameBox, Label("Avataras:"), avatarBox, MakeButton("Pridėti vaiką", () => Apply(AddChild(data, nameBox.Text, avatarBox.Text)))));
+        parentPanel.Children.Add(Row(prizesCheck, Label("Taškai nuo lygio:"), pointsLevelBox));
+        parentPanel.Children.Add(Row(Label("Prizas:"), titleBox, Label("Ženkliukas:"), iconBox, Label("Kaina:"), costBox, MakeButton("Pridėti prizą", () => Apply(AddPrize(data, titleBox.Text, iconBox.Text, costBox.Text)))));
+        parentPanel.Children.Add(Row(MakeButton("Pašalinti prizą", OnRemovePrize)));
+        parentPanel.Children.Add(Label("Prizų prašymai:"));
+        parentPanel.Children.Add(requestList);
+        parentPanel.Children.Add(Row(MakeButton("Patvirtinti", () => OnRequestChosen(approve: true)), MakeButton("Atmesti", () => OnRequestChosen(approve: false))));
+        parentPanel.Children.Add(Row(Label("Naujas PIN:"), newPinBox, MakeButton("Keisti PIN", () => Apply(ChangePin(data, newPinBox.Password)))));
+        parentPanel.Children.Add(Row(MakeButton("Užrakinti", () => parentPanel.Visibility = Visibility.Collapsed)));
         Content = new ScrollViewer
         {
             Content = new StackPanel
@@ -43,7 +69,12 @@ internal sealed partial class MainWindow : Window
                     statsText,
                     questionText,
                     answerPanel,
-                    feedbackText
+                    feedbackText,
+                    Label("Prizai:"),
+                    prizeList,
+                    Row(MakeButton("Prašyti prizo", OnRequestPrize)),
+                    Row(Label("PIN:"), pinBox, MakeButton("Tėvams", OnParents)),
+                    parentPanel
                 }
             }
         };
@@ -73,6 +104,11 @@ internal sealed partial class MainWindow : Window
         return row;
     }
 
+    private static TextBlock Label(string text)
+    {
+        return new TextBlock { Text = text, Margin = new Thickness(4, 0, 4, 0), VerticalAlignment = VerticalAlignment.Center };
+    }
+
     private static Button MakeButton(string text, Action click)
     {
         var button = new Button { Content = text, MinWidth = 70, Padding = new Thickness(10, 4, 10, 4), Margin = new Thickness(4, 0, 4, 0) };
@@ -97,13 +133,89 @@ internal sealed partial class MainWindow : Window
         }
     }
 
-    private void OnLevelChosen()
+    private void ChangeChild(Action<ChildProfile> change, bool ask = false)
     {
-        if (!refreshing && child is not null && levelBox.SelectedItem is LearningLevelOption level)
+        if (!refreshing && child is not null)
         {
-            child.SelectedLevel = level.Value;
+            change(child);
+            Save();
+            if (ask)
+            {
+                Ask();
+            }
+        }
+    }
+
+    private void OnModeChosen()
+    {
+        if (!refreshing)
+        {
+            data.AnswerMode = ((AnswerModeOption)modeBox.SelectedItem).Value;
             Save();
             Ask();
+        }
+    }
+
+    private void OnRequestPrize()
+    {
+        if (child is null)
+        {
+            MessageBox.Show("Pirmiausia pasirink vaiką.", Title);
+        }
+        else if (prizeList.SelectedItem is Prize prize)
+        {
+            Apply(RequestPrize(data, child, prize));
+        }
+    }
+
+    private void OnParents()
+    {
+        if (PinService.Verify(data, pinBox.Password))
+        {
+            parentPanel.Visibility = Visibility.Visible;
+        }
+        else
+        {
+            MessageBox.Show("Neteisingas PIN.", Title);
+        }
+
+        pinBox.Clear();
+    }
+
+    private void OnRemovePrize()
+    {
+        if (prizeList.SelectedItem is Prize prize)
+        {
+            data.Prizes.Remove(prize);
+            Save();
+        }
+    }
+
+    private void OnRequestChosen(bool approve)
+    {
+        if (requestList.SelectedItem is PrizeRequest request)
+        {
+            if (!approve)
+            {
+                data.PrizeRequests.Remove(request);
+            }
+
+            Apply(approve ? ApprovePrizeRequest(data, request) : null);
+        }
+    }
+
+    /// <summary>
+    /// Saves a rule's work, or shows the message with which it refused.
+    /// </summary>
+    private void Apply(string? refusal)
+    {
+        if (refusal is null)
+        {
+            Save();
+        }
+        else
+        {
+            MessageBox.Show(refusal, Title);
         }
     }
 
@@ -121,7 +233,12 @@ internal sealed partial class MainWindow : Window
         refreshing = true;
         child ??= data.Children.FirstOrDefault();
         Show(childBox, data.Children, child);
+        Show(prizeList, data.Prizes, prizeList.SelectedItem);
+        Show(requestList, data.PrizeRequests, null);
         levelBox.SelectedItem = child is null ? null : GetLevel(child.SelectedLevel);
+        pointsLevelBox.SelectedItem = child is null ? null : GetLevel(child.PointsFromLevel);
+        prizesCheck.IsChecked = child?.PlayForPrizes;
+        modeBox.SelectedItem = AnswerModeOptions.First(mode => mode.Value == data.AnswerMode);
         statsText.Text = child is null ? string.Empty : $"Taškai: {child.Points} · Serija: {child.Streak} · Teisingai: {child.TotalCorrect} iš {child.TotalAnswered}";
         refreshing = false;
     }
