@@ -195,12 +195,15 @@ internal sealed partial class MainWindow : Window
     {
         if (requestList.SelectedItem is PrizeRequest request)
         {
-            if (!approve)
+            if (approve)
+            {
+                Apply(ApprovePrizeRequest(data, request));
+            }
+            else
             {
                 data.PrizeRequests.Remove(request);
+                Save();
             }
-
-            Apply(approve ? ApprovePrizeRequest(data, request) : null);
         }
     }
 
